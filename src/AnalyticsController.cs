@@ -213,9 +213,9 @@ public class AnalyticsController : MonoBehaviour
             }
         }
 
-        // Every "level" event adds to the persisted levels-played count that the next usage event
-        // reports.
-        if (name.Equals("level"))
+        // Every "levelPlayed" event adds to the persisted levels-played count that the next usage
+        // event reports.
+        if (name.Equals("levelPlayed"))
         {
             levelsPlayed = PlayerPrefs.GetInt("AnalyticsLevelsPlayed", 0);
             levelsPlayed++;

@@ -650,15 +650,15 @@ void CheckWordFoundAchievements(string word, VoidVoid onEnd = null) {
 	}
 }
 /// <summary>
-/// The level is won when every target seen so far in score is met. Targets with no scored tile yet
-/// are not in score and are not checked. fakeWin forces a win.
+/// The level is won when every target is met. A target with no scored tile yet counts 0. fakeWin
+/// forces a win.
 /// </summary>
 void CheckScore(bool fakeWin = false) {
 	if(isGameOver)
 		return;
 	var win = true;
-	foreach(var pair in score) {
-		if(pair.Value < Settings.levelTargets.targets[pair.Key])
+	foreach(var pair in Settings.levelTargets.targets) {
+		if((score.ContainsKey(pair.Key) ? score[pair.Key] : 0) < pair.Value)
 			win = false;
 	}
 	if(win || fakeWin) {
@@ -1481,6 +1481,41 @@ void Bomb(int x, int y) {
 private class IsHereAWordSearchStackElement {
 }
 bool FindWordsInList(int length, ref List<KeyValuePair<char, int>> lettersList, ref List<string> words, int state, string found = "", bool isFirst = true) {
+	// The first call repeats the search until no more word can be spelled from what is left of the
+	// pool. Each search takes the letters of the word it finds out of the pool.
+	if(isFirst) {
+		var foundAny = false;
+		while(FindWordsInList(length, ref lettersList, ref words, state, found, false)) {
+			foundAny = true;
+		}
+		return foundAny;
+	}
+	if(found.Length >= length) {
+		if(found.Length == length && WordsController.instance.NextState(state, ' ') >= 0) {
+			words.Add(found);
+			return true;
+		}
+		return false;
+	}
+	// Depth-first over the letters still in the pool, tried in a random order so every shuffle
+	// plants different words.
+	var order = new List<int>();
+	for(int i = 0; i < lettersList.Count; i++) {
+		order.Add(i);
+	}
+	order = RandomShuffle(order);
+	for(int i = 0; i < order.Count; i++) {
+		var pair = lettersList[order[i]];
+		if(pair.Value <= 0)
+			continue;
+		var nextState = WordsController.instance.NextState(state, pair.Key);
+		if(nextState < 0)
+			continue;
+		lettersList[order[i]] = new KeyValuePair<char, int>(pair.Key, pair.Value - 1);
+		if(FindWordsInList(length, ref lettersList, ref words, nextState, found + pair.Key, false))
+			return true;
+		lettersList[order[i]] = new KeyValuePair<char, int>(pair.Key, lettersList[order[i]].Value + 1);
+	}
 	return false;
 }
 /// <summary>

@@ -320,14 +320,14 @@ public class Settings
     }
 
     /// <summary>
-    /// Achievement progress gets the difference from the stored stars, while the stored value keeps
+    /// Achievement progress gets only a gain over the stored stars, while the stored value keeps
     /// the maximum. onEnd is either handed to the achievement menu or called at once, never both.
     /// </summary>
     public static void SetRecordStars(int stars, Actions.VoidVoid onEnd = null)
     {
         if (PlayerPrefs.HasKey(location + "_" + level + "_stars"))
         {
-            int toAdd = stars - PlayerPrefs.GetInt(location + "_" + level + "_stars");
+            int toAdd = Mathf.Max(0, stars - PlayerPrefs.GetInt(location + "_" + level + "_stars"));
             AchievmentController.Achievement achievment = AchievmentController.AddProgress("stars", null, toAdd);
             if (achievment != null)
                 new AchievmentGotMenu(achievment, onEnd);
