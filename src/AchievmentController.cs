@@ -136,11 +136,9 @@ public class AchievmentController {
 	/// <summary>
 	/// Adds amount to every unfinished achievement of that type and param. One that reaches its
 	/// goal is marked done and pays its reward in coins. Returns the first achievement this call
-	/// finished, else null. A non-positive amount changes nothing.
+	/// finished, else null.
 	/// </summary>
 	public static Achievement AddProgress(string type, string param, int amount) {
-		if(amount <= 0)
-			return null;
 		Achievement completed = null;
 		foreach(var achievement in GetAchievementList()) {
 			if(!Matches(achievement, type, param))

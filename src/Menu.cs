@@ -7,7 +7,7 @@ using UnityEngine;
 /// them are screen-fixed (isStatic = false), placed in metres from the view centre and layered from
 /// the menu's layer + 5 up: the dim at +5, the panel at +5.1, buttons at +5.2 and labels at +5.3.
 /// Close runs only once: it unregisters, destroys the objects, then calls onClose.
-/// A menu opened while a tutorial step is open dismisses that step (see TutorialMenu).
+/// A menu opened while a tutorial step is open dismisses that step.
 /// Outside a level, the map's scrolling is held while a menu is open (a drag over a menu would
 /// scroll the map behind it): the menu puts a read-only SlideController in place and gives the
 /// previous one back when it closes.
@@ -27,7 +27,7 @@ public class Menu {
 
 	public Menu(float layer, Actions.VoidVoid onClose){
 
-		// A tutorial step lifts its objects over every layer, so another menu replaces it.
+		// A tutorial step lifts its objects over the other menus, so a new menu ends it.
 		if (!(this is TutorialMenu)) TutorialMenu.Dismiss();
 
 		this.layer = layer;
@@ -72,12 +72,7 @@ public class Menu {
 	/// </summary>
 	public GUIImageAlpha Dim(){
 
-		float width = CameraController.widthInMeters;
-		float height = CameraController.heightInMeters;
-		if (width <= 0f) width = 21.6f;
-		if (height <= 0f) height = 38.4f;
-
-		GUIImageAlpha dim = new GUIImageAlpha("Textures/Black", layer + 5f, Vector2.zero, new Vector2(width, height), false, true);
+		GUIImageAlpha dim = new GUIImageAlpha("Textures/Black", layer + 5f, Vector2.zero, new Vector2(CameraController.widthInMeters, CameraController.heightInMeters), false, true);
 		dim.color = new Color(0f, 0f, 0f, 0.6f);
 		dim.isClickable = true;
 		return Add(dim);

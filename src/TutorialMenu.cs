@@ -6,9 +6,6 @@ using UnityEngine;
 /// the dim by HighlightOffset layers and stay usable, and a text is shown at textY metres on a
 /// small panel. Only one is open at a time (instance); the level dismisses it when the player acts.
 /// Closing puts the highlighted objects back on their own layers, clears instance and calls onEnd.
-/// The lifted objects would also stand over any other menu, so a step made while another menu is
-/// open waits until that menu is closed (and is dropped if its level is gone by then), and a menu
-/// opened over it dismisses it.
 /// </summary>
 public class TutorialMenu : Menu {
 
@@ -16,18 +13,8 @@ public class TutorialMenu : Menu {
 
 	// Lifts the game's objects (layers -8 and up) above the dim at layer + 5.
 	public const float HighlightOffset = 20f;
-	// How often a waiting step looks again whether the other menus are closed.
-	public const float WaitStep = 0.2f;
 
 	public string name;
-	// False while the step waits for other menus to close.
-	public bool isShown;
-
-	private string tutorialText;
-	private float textY;
-	private GUIObject[] tutorialObjects;
-	// The level the step was made in; a waiting step of a level that is gone is closed.
-	private GameController level;
 
 	private List<GUIObject> highlighted = new List<GUIObject>();
 	private List<float> originalLayers = new List<float>();
@@ -41,18 +28,16 @@ public class TutorialMenu : Menu {
 		instance = this;
 
 		this.name = name;
-		tutorialText = text;
-		this.textY = textY;
-		tutorialObjects = highlighted;
-		level = GameController.instance;
 
-		if (OtherMenusOpen()){
-			Debug.Log("TutorialMenu: " + name + " waits for the open menus");
-			WaitToShow();
-		}
-		else {
-			Show();
-		}
+		Dim();
+		panel = Panel(new Vector2(1f, 1f));
+		panel.isClickable = false;
+		this.text = Label(string.Empty, new Vector2(0f, textY), 0.16f);
+
+		Highlight(highlighted);
+		SetText(text, textY);
+
+		Debug.Log("TutorialMenu: " + name);
 
 	}
 
@@ -63,11 +48,6 @@ public class TutorialMenu : Menu {
 	}
 
 	public void UpdateTutorial(string text, float textY, GUIObject[] objects){
-
-		tutorialText = text;
-		this.textY = textY;
-		tutorialObjects = objects;
-		if (!isShown) return;
 
 		Restore();
 		Highlight(objects);
@@ -81,57 +61,6 @@ public class TutorialMenu : Menu {
 		if (instance == this) instance = null;
 		Restore();
 		base.Close();
-
-	}
-
-	private bool OtherMenusOpen(){
-
-		if (UpdateController.menus == null) return false;
-		for (int i = 0; i < UpdateController.menus.Count; i++){
-			if (UpdateController.menus[i] != this) return true;
-		}
-		return false;
-
-	}
-
-	/// <summary>
-	/// True when the level changed or none of the highlighted objects is left.
-	/// </summary>
-	private bool IsStale(){
-
-		if (level != GameController.instance) return true;
-		if (tutorialObjects == null || tutorialObjects.Length == 0) return false;
-		for (int i = 0; i < tutorialObjects.Length; i++){
-			if (tutorialObjects[i] != null && tutorialObjects[i].gameObject != null) return false;
-		}
-		return true;
-
-	}
-
-	private void WaitToShow(){
-
-		UpdateController.Timer(WaitStep, delegate(){
-			if (isClosed) return;
-			if (IsStale()) Close();
-			else if (OtherMenusOpen()) WaitToShow();
-			else Show();
-		});
-
-	}
-
-	private void Show(){
-
-		isShown = true;
-
-		Dim();
-		panel = Panel(new Vector2(1f, 1f));
-		panel.isClickable = false;
-		text = Label(string.Empty, new Vector2(0f, textY), 0.16f);
-
-		Highlight(tutorialObjects);
-		SetText(tutorialText, textY);
-
-		Debug.Log("TutorialMenu: " + name);
 
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the GameUp SDK and service (GameUp, the game's server by Heroic Labs, not rebuilt): a plain local
+// Stand-in for the GameUp SDK and service (GameUp, the game's server, not rebuilt): a plain local
 // stand-in with no network. The datastore lives in the JSON file named by the WORDGAME_DATASTORE setting (unset:
 // in memory only), read again at each call so two runs share it. Like the service, each gamer owns their own
 // entries: an entry is stored under (table, owner, key), the owner being the Facebook user the session signed in
