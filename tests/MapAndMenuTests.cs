@@ -145,6 +145,22 @@ public class MapAndMenuTests
 	}
 
 	[Fact]
+	public void PaidPurchaseAddsTheCoinsAndLogsIt()
+	{
+		Map(0);
+		Harness.TapOn("\"Back\"");
+		int money = Settings.money;
+		Harness.TapOn("Buttons/Bank");
+		GoogleIAB.testPaymentsSucceed = true;
+		try { Harness.TapOn("\"Buy\""); }
+		finally { GoogleIAB.testPaymentsSucceed = false; }
+		Assert.Equal(money + 500, Settings.money);
+		Assert.NotNull(Harness.Find("\"Coins: " + (money + 500) + "\""));
+		Assert.Contains("DDNA event transaction {transactionName=wordgame.coins500", Harness.log.ToString());
+		Harness.NoErrors();
+	}
+
+	[Fact]
 	public void FreeCoinsVideoPaysOnceAnHour()
 	{
 		Map(0);
