@@ -34,11 +34,10 @@ public class LevelInfoMenu : Menu {
 		int row = 0;
 		for (int i = 0; i < 3; i++){
 			GameController.LevelTargets.LevelTarget target = (GameController.LevelTargets.LevelTarget)i;
-			if (targets == null || targets.targets == null || !targets.targets.ContainsKey(target)) continue;
 			int count = targets.targets[target];
 			if (count == 0) continue;
 
-			float y = 0.2f - row * 2.4f;
+			float y = 0.6f - row * 2.2f;
 			Add(new GUIImage("Textures/Interface/" + target, layer + 5.2f, new Vector2(-1.8f, y), new Vector2(2f, 2f), false));
 			Label(Settings.GetText("x") + " " + count, new Vector2(1.4f, y), 0.18f);
 			row++;
