@@ -1,7 +1,6 @@
 // Stand-in for the deltaDNA analytics SDK (DeltaDNA, an analytics service, not rebuilt): a plain local stand-in
 // with no network. StartSDK logs that it started; RecordEvent writes the event to the log as one line,
 // `DDNA event NAME {key=value, ...}`, parameters in the order they were added, so a run shows what was recorded.
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -68,36 +67,6 @@ namespace DeltaDNA
 			if (value is Product)
 			{
 				return value.ToString();
-			}
-			if (value is IDictionary)
-			{
-				StringBuilder text = new StringBuilder("{");
-				bool first = true;
-				foreach (DictionaryEntry entry in (IDictionary)value)
-				{
-					if (!first)
-					{
-						text.Append(", ");
-					}
-					first = false;
-					text.Append(entry.Key).Append('=').Append(Format(entry.Value));
-				}
-				return text.Append('}').ToString();
-			}
-			if (value is IEnumerable)
-			{
-				StringBuilder text = new StringBuilder("[");
-				bool first = true;
-				foreach (object item in (IEnumerable)value)
-				{
-					if (!first)
-					{
-						text.Append(", ");
-					}
-					first = false;
-					text.Append(Format(item));
-				}
-				return text.Append(']').ToString();
 			}
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
