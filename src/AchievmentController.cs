@@ -134,9 +134,9 @@ public class AchievmentController {
 	}
 
 	/// <summary>
-	/// Adds amount to every unfinished achievement of that type and param. One that reaches its
-	/// goal is marked done and pays its reward in coins. Returns the first achievement this call
-	/// finished, else null.
+	/// Adds amount to every unfinished achievement of that type and param. The first, in list
+	/// order, that has reached its goal is marked done, pays its reward in coins and is returned;
+	/// any other that has reached it is finished by a later call (amount 0 adds nothing). Else null.
 	/// </summary>
 	public static Achievement AddProgress(string type, string param, int amount) {
 		Achievement completed = null;
@@ -148,11 +148,12 @@ public class AchievmentController {
 			var progress = PlayerPrefs.GetInt("AchievmentProgress" + achievement.id, 0) + amount;
 			if(progress >= achievement.goal) {
 				progress = achievement.goal;
-				PlayerPrefs.SetInt("AchievmentState" + achievement.id, 1);
-				Settings.money += achievement.reward;
-				Debug.Log("Achievement done: " + achievement.id + ", reward " + achievement.reward);
-				if(completed == null)
+				if(completed == null) {
+					PlayerPrefs.SetInt("AchievmentState" + achievement.id, 1);
+					Settings.money += achievement.reward;
+					Debug.Log("Achievement done: " + achievement.id + ", reward " + achievement.reward);
 					completed = achievement;
+				}
 			}
 			PlayerPrefs.SetInt("AchievmentProgress" + achievement.id, progress);
 		}

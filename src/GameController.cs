@@ -629,19 +629,20 @@ void CheckTileAchievements(List<GUILetter.Type> types, VoidVoid onEnd = null) {
 }
 /// <summary>
 /// Calls itself after every unlocked achievement, so several can be shown one after another for one
-/// word. Word achievements are checked before length achievements.
+/// word. Word achievements are checked before length achievements; the word counts once for each
+/// kind, so the calls after a popup add 0 to what was already counted.
 /// </summary>
-void CheckWordFoundAchievements(string word, VoidVoid onEnd = null) {
-	var gotAchievement = AchievmentController.AddProgress("word", word, 1);
+void CheckWordFoundAchievements(string word, VoidVoid onEnd = null, int wordAmount = 1, int lengthAmount = 1) {
+	var gotAchievement = AchievmentController.AddProgress("word", word, wordAmount);
 	if(gotAchievement != null) {
 		new AchievmentGotMenu(gotAchievement, () => {
-			CheckWordFoundAchievements(word, onEnd);
+			CheckWordFoundAchievements(word, onEnd, 0, lengthAmount);
 		}, 10f);
 	} else {
-		var gotAchievement2 = AchievmentController.AddProgress("length", word, 1);
+		var gotAchievement2 = AchievmentController.AddProgress("length", word, lengthAmount);
 		if(gotAchievement2 != null) {
 			new AchievmentGotMenu(gotAchievement2, () => {
-				CheckWordFoundAchievements(word, onEnd);
+				CheckWordFoundAchievements(word, onEnd, 0, 0);
 			}, 10f);
 		} else {
 			if(onEnd != null)

@@ -266,6 +266,28 @@ public class LevelTests
 		Harness.NoErrors();
 	}
 
+	// Job 9: a 6-letter word finishes the three length achievements: a popup each, one after another, each paid once, the word counted once.
+	[Fact]
+	public void OneLongWordShowsEachLengthAchievementInTurn()
+	{
+		Level();
+		int money = Settings.money;
+		Spell(0, 0, "signal", 1f);
+		foreach (var (letters, reward) in new[] { ("4 letters", 50), ("5 letters", 100), ("6 letters", 150) })
+		{
+			money += reward;
+			Assert.Equal(money, Settings.money);
+			Assert.NotNull(Harness.Find(letters));
+			Harness.TapOn("\"OK\"");
+			Harness.Wait(1.5f);
+		}
+		Assert.Null(Harness.Find("New achievment"));
+		Assert.Equal(money, Settings.money);
+		Assert.Equal(1, PlayerPrefs.GetInt("AchievmentProgressLength4"));
+		Assert.Equal(1, PlayerPrefs.GetInt("AchievmentProgressLength7"));
+		Harness.NoErrors();
+	}
+
 	// Job 10: a won level (here by the cheat menu's "Finish level") is recorded and raises the analytics counters.
 	[Fact]
 	public void AWonLevelIsLoggedAndRaisesTheAnalyticsCounters()
