@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity, the Facebook sign-in and sharing service, not rebuilt):
 // a plain local stand-in with no network. Init completes at once; login signs in the user id named by the
 // WORDGAME_FB_USER setting (unset: "player1") and makes a local access token; logout clears it; feed share
-// and app invite answer success. Every callback is called at once, before the call returns.
+// and app invite log what was asked and answer success. Every callback is called at once, before the call returns.
 using System;
 using System.Collections.Generic;
 
@@ -119,6 +119,7 @@ namespace Facebook.Unity
 
 		public static void FeedShare(Uri link, string linkName, string caption, string linkDescription, Uri picture, FacebookDelegate<IShareResult> callback)
 		{
+			UnityEngine.Debug.Log("Facebook stand-in: shared " + link);
 			counter++;
 			string postId = (AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : "guest") + "_post" + counter;
 			Dictionary<string, object> raw = new Dictionary<string, object>();
@@ -136,6 +137,7 @@ namespace Facebook.Unity
 
 			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl, FacebookDelegate<IAppInviteResult> callback)
 			{
+				UnityEngine.Debug.Log("Facebook stand-in: invited to " + appLinkUrl);
 				counter++;
 				Dictionary<string, object> raw = new Dictionary<string, object>();
 				raw["didComplete"] = true;

@@ -170,7 +170,11 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string version = "1.0.0";
-		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		/// <summary>Reachable, unless the WORDGAME_OFFLINE setting is 1.</summary>
+		public static NetworkReachability internetReachability
+		{
+			get { return Environment.GetEnvironmentVariable("WORDGAME_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
 
 		public static void Quit() { EngineHost.quitRequested = true; }
 

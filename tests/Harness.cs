@@ -23,6 +23,7 @@ public static class Harness
 		Environment.SetEnvironmentVariable("WORDGAME_DATASTORE", datastore);
 		Environment.SetEnvironmentVariable("WORDGAME_FB_USER", null);
 		Environment.SetEnvironmentVariable("WORDGAME_SEED", "7");
+		Environment.SetEnvironmentVariable("WORDGAME_OFFLINE", null);
 		AnalyticsController.IsLiveVersion = live;
 		CheatController.unlockAllLevels = false;
 		SelectLocationController.openNextLevel = true;

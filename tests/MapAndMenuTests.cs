@@ -305,6 +305,19 @@ public class MapAndMenuTests
 		}
 	}
 
+	[Fact]
+	public void OfflineTheMapsFacebookButtonShowsAnErrorAndDoesNotLogIn()
+	{
+		Map(0);
+		Environment.SetEnvironmentVariable("WORDGAME_OFFLINE", "1");
+		Harness.TapOn("\"Back\"");
+		Harness.TapOn("\"Login\"");
+		Harness.Wait(1f);
+		Assert.NotNull(Harness.Find("Internet connection"));
+		Assert.False(FacebookController.instance.IsLoggedIn());
+		Harness.NoErrors();
+	}
+
 	/// <summary>How far a downward drag moved the map on screen.</summary>
 	static float Scrolled()
 	{
