@@ -516,8 +516,6 @@ public class AdsControllerNew : MonoBehaviour {
 	public void ShowInterstitial (Actions.VoidInt onEnd)
 	{
 		if (AdsEnabled ()) {
-			// The index can sit past the end if the remote config shortens the list after it was
-			// incremented, because the wrap check only runs after a show.
 			string service = interstitialServices [interstitialService];
 			// A non-chartboost entry still falls back to Chartboost when AdMob has nothing loaded,
 			// so an unknown service name also ends up on Chartboost.
@@ -645,7 +643,9 @@ public class AdsControllerNew : MonoBehaviour {
 			// Entries are not trimmed, so a "\r" or space stays part of a name and then matches no
 			// service, which makes the chooser fall back to Chartboost.
 			interstitialServices = lines[0].Split(',');
+			interstitialService = 0;
 			videoServices = lines[1].Split(',');
+			videoService = 0;
 			Debug.LogWarning("Loaded ads configuration: ");
 			for (int i =  0; i < interstitialServices.Length; i++) {
 				Debug.LogWarning("Interstitial: " + interstitialServices[i]);

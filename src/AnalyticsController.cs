@@ -71,12 +71,12 @@ public class AnalyticsController : MonoBehaviour
         // and sends no usage event.
         pauseTime = PlayerPrefs.GetInt("AnalyticsPauseTime", startTime);
         levelsPlayed = PlayerPrefs.GetInt("AnalyticsLevelsPlayed", 0);
+        sessionTime = PlayerPrefs.GetInt("AnalyticsSessionTime", 0);
         // A gap of more than 300 seconds between pause and resume starts a new session. The
-        // previous session's stored time and level count are sent as one "usage" event, then the
-        // time is reset. Shorter gaps continue the same session.
+        // previous session's stored time and level count are sent as one "usage" event, then both
+        // are reset. Shorter gaps continue the same session.
         if (startTime - pauseTime > 300)
         {
-            sessionTime = PlayerPrefs.GetInt("AnalyticsSessionTime", 0);
             ResetEvent("usage");
             BuildEvent("usage", "totalTime", sessionTime);
             BuildEvent("usage", "levelsPlayed", levelsPlayed);
@@ -84,6 +84,8 @@ public class AnalyticsController : MonoBehaviour
 
             sessionTime = 0;
             PlayerPrefs.SetInt("AnalyticsSessionTime", sessionTime);
+            levelsPlayed = 0;
+            PlayerPrefs.SetInt("AnalyticsLevelsPlayed", levelsPlayed);
         }
 
         PlayerPrefs.Save();
@@ -228,8 +230,8 @@ public class AnalyticsController : MonoBehaviour
                 int? levelId = attributes["levelId"] as int?;
                 if (((attributes["levelWon"] as bool?) ?? false) && levelId.HasValue)
                 {
-                    // Writes the won level's id as it is, whatever value was stored before.
-                    PlayerPrefs.SetInt("AnalyticsHighestLevel", levelId.Value);
+                    // Keeps the higher of the won level's id and the stored value.
+                    PlayerPrefs.SetInt("AnalyticsHighestLevel", Mathf.Max(levelId.Value, PlayerPrefs.GetInt("AnalyticsHighestLevel", 0)));
                 }
             }
         }

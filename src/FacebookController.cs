@@ -37,16 +37,15 @@ public class FacebookController : MonoBehaviour
     }
 
     /// <summary>
-    /// Polls every half second and reports only a drop to logged out. Because IsLoggedIn reads
-    /// curLoginStatus, this sees changes made through SendLoginEvent, not the SDK's own session
-    /// state.
+    /// Polls every half second and reports only a drop to logged out. It reads the SDK's own
+    /// session state, so a session that ends outside this controller is reported too.
     /// </summary>
     IEnumerator LogoutEventChecker()
     {
-        bool previousStateLoggedIn = IsLoggedIn();
+        bool previousStateLoggedIn = FB.IsLoggedIn;
         while (true)
         {
-            bool loggedIn = IsLoggedIn();
+            bool loggedIn = FB.IsLoggedIn;
             if (loggedIn != previousStateLoggedIn)
             {
                 if (!loggedIn)
@@ -137,15 +136,15 @@ public class FacebookController : MonoBehaviour
         }
         // The busy flag is set here and only cleared in OnInitComplete, so CallFBLogin and
         // CallFBLoginForPublish return early until init finishes. If the init callback never runs,
-        // login stays blocked.
+        // login stays blocked. When the SDK is already initialized, OnInitComplete runs at once.
         busy = true;
-        // When the SDK is already initialized, OnInitComplete is not called, so busy stays set on
-        // this path and later login calls return without doing anything.
         if (FB.IsInitialized)
         {
             FB.ActivateApp();
 
             FB.Mobile.ShareDialogMode = ShareDialogMode.AUTOMATIC;
+
+            OnInitComplete();
         }
         else
         {

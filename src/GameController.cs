@@ -903,9 +903,12 @@ public void Create() {
 			});
 		}
 	};
-	// Bomb booster: the charge is used when the button is pressed, before a row is picked. The
-	// actual clear happens in OnButtonUp through selectedCellFunction.
+	// Bomb booster: the charge is used when the button is pressed, before a row is picked; a press
+	// while a row is being picked does nothing. The clear happens in OnButtonUp through
+	// selectedCellFunction.
 	skill3.OnClick = () => {
+		if(isSelectingCell)
+			return;
 		var isCountPlus = Settings.GetSkillCount("Skill3") > 0;
 		if(isCountPlus) {
 			ShowBombBoosterTutorial();
@@ -1907,9 +1910,8 @@ static List<T> RandomShuffle<T>(List<T> array) {
 	var currentIndex = array.Count;
 	while(currentIndex != 0) {
 		// randomIndex is in [0, currentIndex) before the decrement, so each element can swap with
-		// itself. Random.value can be 1, which would give currentIndex; that is an edge of the
-		// inclusive range.
-		var randomIndex = (int) Mathf.Floor(UnityEngine.Random.value * currentIndex);
+		// itself. Random.value can be 1, which would give currentIndex, so it is capped below it.
+		var randomIndex = Mathf.Min((int) Mathf.Floor(UnityEngine.Random.value * currentIndex), currentIndex - 1);
 		currentIndex--;
 		var temp = array[currentIndex];
 		array[currentIndex] = array[randomIndex];

@@ -176,6 +176,7 @@ public class MainMenuController
     public void Destroy()
     {
         AudioController.instance.RemoveAudio(themeMusic);
+        FacebookController.instance.LoginEvent -= OnFacebookLogin;
         facebookText = null;
         facebookButton = null;
     }

@@ -130,7 +130,7 @@ public class SelectLocationController{
 					// to the map.
 					Settings.replayLevel = delegate(){
 
-						ScenePassageController.instance.LoadScene<GameController>(delegate(Actions.VoidVoid a) { GamePullController.Destroy(); a(); });
+						ScenePassageController.instance.LoadScene<GameController>(delegate(Actions.VoidVoid a) { Destroy(); a(); });
 
 					};
 
@@ -364,8 +364,8 @@ public class SelectLocationController{
 		// Create blocking foam
 		for (int i = 0; i < 4; i++) {
 
-			// Skip for this world if level is unlocked
-			if (i <= highestUnlockedWorld) continue;
+			// Skip for this world if level is unlocked, and for every world when all levels have stars
+			if (i <= highestUnlockedWorld || !foundHighestLevel) continue;
 
 			int numberOfFoamlingsPerWorld = 30;
 			Vector2 worldSize = worlds[i].sizeInMeters;

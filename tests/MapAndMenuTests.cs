@@ -239,6 +239,10 @@ public class MapAndMenuTests
 		try {
 			SaveProfile(store);
 			Harness.Start(datastore: store);
+			// The scene built again finds the SDK initialized.
+			EngineHost.Reset();
+			PlayerScene.Build();
+			EngineHost.Run(0.5f);
 			Assert.Equal(100, Settings.money);
 			Harness.TapOn("\"Login\"");
 			Harness.Wait(1f);
@@ -293,9 +297,15 @@ public class MapAndMenuTests
 		try {
 			SaveProfile(store);
 			Map(0, datastore: store);
+			// A level started from the map and left: the map it started from is gone.
+			Harness.TapOn("\"Play\"");
+			Harness.Wait(4f);
+			Harness.Escape();
+			Harness.Wait(1f);
 			Harness.TapOn("\"Back\"");
 			Harness.TapOn("\"Login\"");
 			Harness.Wait(1f);
+			Assert.DoesNotContain("already loading a scene", Harness.log.ToString());
 			Assert.Equal("SelectLocationController", Harness.Scene);
 			Assert.NotNull(Harness.Find("\"Invite\""));
 			Assert.NotNull(Harness.Find("text \"4321\""));

@@ -133,6 +133,13 @@ public class RulesTests
 			Assert.Equal(gap > 300 ? 0 : 120, PlayerPrefs.GetInt("AnalyticsSessionTime"));
 		}
 		Assert.Contains("totalTime=120, levelsPlayed=2", Events("usage")[0]);
+		// Relaunched within five minutes, the next pause adds to the stored time.
+		EngineHost.Pause(true);
+		PlayerPrefs.SetInt("AnalyticsSessionTime", 120);
+		PlayerPrefs.SetInt("AnalyticsPauseTime", Now - 100);
+		EngineHost.Pause(false);
+		EngineHost.Pause(true);
+		Assert.True(PlayerPrefs.GetInt("AnalyticsSessionTime") >= 120);
 	}
 
 	[Fact]
